@@ -1,0 +1,381 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Threading;
+using System.Text;
+using System.Windows.Forms;
+using System.Diagnostics;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System.Security.Cryptography;
+using System.IO;
+
+namespace com.sylavel.DesfireWrapper
+{
+    public partial class TestDesfireWrapper : Form
+    {
+
+        bool CardInserted;
+        private Card.Card insertedCard=null;
+
+        public TestDesfireWrapper()
+        {
+            System.DateTime currentTime = System.DateTime.Now;
+            Process current = Process.GetCurrentProcess();
+            JObject obj;
+
+            foreach (Process clsProcess in Process.GetProcesses())
+            {
+                if (clsProcess.Id != current.Id)
+                {
+                    if (clsProcess.ProcessName == ("cardreader"))
+                    {
+                        clsProcess.Kill();
+                    }
+                }
+            }
+
+            InitializeComponent();
+            Application.ApplicationExit += new EventHandler(this.OnApplicationExit);
+            TextBoxDetail.Text =
+                "-------------------------------------------------------------------------------------------------------------------------" + Environment.NewLine +
+                "Card Number and Expiration date depends on your own CARD " + Environment.NewLine +
+                "Please complete Card.cs to complete code depending on your card filesystem." + Environment.NewLine +
+                "-------------------------------------------------------------------------------------------------------------------------" + Environment.NewLine;
+
+            Card.CardReader.OnCardChange +=
+                new Card.CardChangeHandler(this.OnCardChange);
+            Card.CardReader.OnReaderStatusChange +=
+                new Card.CardReaderChangeHandler(this.OnCardReaderStatusChange);
+            Card.CardReader.OnError +=
+                new Card.CardExceptionHandler(this.OnError);
+
+            Card.CardReader.Poll();
+
+            while ((obj = ReadChromeApp()) != null)
+            {
+
+                try
+                {
+                   
+                    System.DateTime barcurrentTime = System.DateTime.Now;
+                    double result = barcurrentTime.Subtract(currentTime).TotalMilliseconds;
+
+                    if (Extensions.Value<string>(obj["command"]) == ("savetocardreader") && result > 500)
+                    {
+                        if (insertedCard != null)
+                        {
+                            var value = Extensions.Value<string>(obj["cid"]);
+                            Card.Card.CardForm = this;
+                            WriteChromeApp("cardreaderresponse", insertedCard.SelectApplication((System.Convert.ToUInt32("343434")), System.Text.Encoding.UTF8.GetBytes(value.ToString())));
+                        }
+                        else
+                        {
+                            WriteChromeApp("cardreaderresponse", "removed");
+                        }
+                        currentTime = barcurrentTime;
+                    }
+
+                    if (insertedCard != null)
+                    {
+                        var value = Extensions.Value<string>(obj["cid"]);
+                        Card.Card.CardForm = this;
+                        WriteChromeApp("cardreaderresponse", insertedCard.SelectApplication((System.Convert.ToUInt32("343434")), System.Text.Encoding.UTF8.GetBytes(value.ToString())));
+                    }
+                    else
+                    {
+                        WriteChromeApp("cardreaderresponse", "removed");
+                    }
+                }
+                catch { throw; }
+            }
+        }
+
+        private void OnApplicationExit(object sender, EventArgs e)
+        {
+            Card.CardReader.StopPoll();
+        }
+
+        //
+        // Pass notifications of exceptions from the CardReader thread to the user
+        //
+        private void OnError(System.Exception e)
+        {
+
+            if (this.BeginInvokeIfRequired(new Card.CardExceptionHandler(this.OnError), e))
+                return;
+
+            if (e != null) this.TextBoxDetail.Text += e.ToString() + Environment.NewLine + Environment.NewLine;
+
+        }
+
+        //
+        // Pass changes in the reader status from the CardReader thread to the user interface
+        //
+        private void OnCardReaderStatusChange(string reader, string status, string atr)
+        {
+
+            if (this.BeginInvokeIfRequired(new Card.CardReaderChangeHandler(this.OnCardReaderStatusChange), reader, status, atr))
+                return;
+
+            this.TextBoxReader.Text = reader;
+            this.TextBoxStatus.Text = status;
+            this.TextBoxATR.Text = atr;
+
+        }
+
+        //
+        // Pass changes in the smart card inserted into the selected PCSC reader from the CardReader thread to the user interface
+        //
+        private void OnCardChange(Card.Card card)
+        {
+            try
+            {
+                if (this.BeginInvokeIfRequired(new Card.CardChangeHandler(this.OnCardChange), card))
+                     return;
+                insertedCard = card;
+
+                this.TextBoxUID.Text = card == null ? "" : card.UID;
+                this.TextBoxNumber.Text = card == null ? "" : card.PAN;
+                this.TextBoxExpirationDate.Text = card == null ? "" : card.ExpirationDate.ToString();
+
+                if (card != null)
+                {
+                    ReadData_Click(null, null);
+                }
+                else
+                {
+                    if (CardInserted)
+                    {
+                        WriteChromeApp("cardinserted", "removed");
+                        CardInserted = false;
+                    }                 
+                }
+            }
+            catch (System.Exception)
+            {
+            }
+            
+
+        }
+
+        private void SelectApp(object sender, EventArgs e)
+        {
+            
+        }
+
+        private void SaveData_Click(object sender, System.EventArgs e)
+        {
+            Card.Card.CardForm = this;
+
+            if (insertedCard == null)
+                return;
+
+            byte[] cardValue = System.Text.Encoding.UTF8.GetBytes(textBox1.Text);
+            insertedCard.SelectApplication((System.Convert.ToUInt32("343434")), cardValue);
+
+        }
+
+        private void ReadData_Click(object sender, System.EventArgs e)
+        {
+            try
+            {
+                Card.Card.CardForm = this;
+
+                string data = insertedCard.ReadData((System.Convert.ToUInt32("343434")));
+
+                richTextBox1.Text = data;
+                byte[] value = System.Text.Encoding.UTF8.GetBytes(richTextBox1.Text);
+
+                var token = (JToken)insertedCard.ReadData((System.Convert.ToUInt32("343434")));
+                string json = token.ToString(Formatting.None);
+                string json4 = json.Substring(1, (json.IndexOf("u")-2));
+
+                string encryptedString = Convert.ToBase64String(Aes_Encrypt(json4));
+
+                System.Threading.Thread.Sleep(1000);
+
+                CardInserted = true;
+                WriteChromeApp("cardinserted", encryptedString);
+            }
+            catch (System.Exception)
+            {
+            }
+        }
+
+        public string Aes_Decrypt(byte[] cipherTextCombined)
+        {
+
+            string key = "AES_KEY_16_BYTES";
+
+            byte[] ourKey = Encoding.Default.GetBytes(key);
+
+         
+            string ourRegs = null;
+
+            using (Aes encAlg = Aes.Create())
+            {
+
+                encAlg.Key = ourKey;
+
+                // Create byte arrays
+                byte[] ourIV = new byte[encAlg.BlockSize / 8];
+                byte[] ourEncrypted = new byte[cipherTextCombined.Length - ourIV.Length];
+
+                // Copy data into byte arrays
+                Array.Copy(cipherTextCombined, ourIV, ourIV.Length);
+                Array.Copy(cipherTextCombined, ourIV.Length, ourEncrypted, 0, ourEncrypted.Length);
+
+                // Set encryptor iv
+                encAlg.IV = ourIV;
+                encAlg.Mode = System.Security.Cryptography.CipherMode.CBC;
+
+                // Create decryptor object
+                ICryptoTransform trans = encAlg.CreateDecryptor(encAlg.Key, encAlg.IV);
+
+                // Fill memory for decryption
+                using (MemoryStream memory = new MemoryStream(ourEncrypted))
+                {
+
+                    // Read stream
+                    using (CryptoStream stream = new CryptoStream(memory, trans, CryptoStreamMode.Read))
+                    {
+
+                        // Read stream
+                        using (StreamReader reader = new StreamReader(stream))
+                        {
+
+                            // Return string
+                            ourRegs = reader.ReadToEnd();
+
+                        }
+
+                    }
+
+                }
+
+            }
+
+            return ourRegs;
+
+        }
+
+        public void WriteData(string value)
+        {
+            textBox1.Text += value;
+        }
+
+        public void ReadDataValue(string value)
+        {
+            richTextBox1.Text += value;
+        }
+
+        public void WriteChromeApp(JToken data, JToken value)
+        {
+            // Create output object
+            var JsonOut = new JObject();
+             JsonOut["method"] = data;
+           
+              // Generate value for out stream
+              JsonOut["value"] = value;
+
+            // Generate output String
+            var JsonString = JsonOut.ToString(Formatting.None);
+
+            var bytes = Encoding.UTF8.GetBytes(JsonString);
+            var stream = Console.OpenStandardOutput();
+            stream.WriteByte((byte)((bytes.Length >> 0) & 0xFF));
+            stream.WriteByte((byte)((bytes.Length >> 8) & 0xFF));
+            stream.WriteByte((byte)((bytes.Length >> 16) & 0xFF));
+            stream.WriteByte((byte)((bytes.Length >> 24) & 0xFF));
+            stream.Write(bytes, 0, bytes.Length);
+            stream.Flush();
+
+
+
+        }
+
+        public JObject ReadChromeApp()
+        {
+            var input = Console.OpenStandardInput();
+
+            // 4 byte header for receive event
+            byte[] bytes = new byte[4];
+            input.Read(bytes, 0, 4);
+            
+            int length = BitConverter.ToInt32(bytes, 0);
+            // Get text input
+            char[] buffer = new char[length];
+            using (StreamReader reader = new StreamReader(input))
+            {
+                while (reader.Peek() >= 0)
+                {
+                    reader.Read(buffer, 0, buffer.Length);
+                }
+            }
+
+            var output = JsonConvert.DeserializeObject<JObject>(new string(buffer));
+
+            return output;
+        }
+
+        public byte[] Aes_Encrypt(string plainText)
+        {
+
+            string key = "AES_KEY_16_BYTES";
+
+            byte[] ourKey = Encoding.Default.GetBytes(key);         
+            byte[] ourIV = new byte[16];
+            using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+            {
+                rng.GetBytes(ourIV);
+            }
+
+            byte[] ourEncrypted;
+            byte[] ourRegs;
+
+            // Set encryption type
+            using (Aes encAlg = Aes.Create())
+            {
+
+                // Set encryptor keys
+                encAlg.Key = ourKey;
+                encAlg.IV = ourIV;
+                 encAlg.Mode = System.Security.Cryptography.CipherMode.CBC;
+
+                // Create encrypt object
+                ICryptoTransform encryptor = encAlg.CreateEncryptor(encAlg.Key, encAlg.IV);
+
+                // Create memory for encryption
+                using (MemoryStream memory = new MemoryStream())
+                {
+
+                    // Assign memory to encryptor
+                    using (CryptoStream stream = new CryptoStream(memory, encryptor, CryptoStreamMode.Write))
+                    {
+
+                        using (StreamWriter writer = new StreamWriter(stream))
+                        {
+
+                            // Write text in memory
+                            writer.Write(plainText);
+
+                        }
+
+                        // Encrypt value
+                        ourEncrypted = memory.ToArray();
+
+                    }
+
+                }
+
+            }
+
+            // Return encryption
+            ourRegs = new byte[ourIV.Length + ourEncrypted.Length];
+            Array.Copy(ourIV, 0, ourRegs, 0, ourIV.Length);
+            Array.Copy(ourEncrypted, 0, ourRegs, ourIV.Length, ourEncrypted.Length);
+           return ourRegs;
+        }
+    }
+}
