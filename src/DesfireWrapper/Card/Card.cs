@@ -48,7 +48,7 @@ namespace com.sylavel.DesfireWrapper.Card
         {
             try
             {
-                byte[] id = { (byte)aid, (byte)(aid >> 8), (byte)(aid >> 16) };
+                byte[] id = Aid(aid);
                 byte status = Command(0x5A, id, out _);
                 if (status == 0xA0)
                 {
@@ -76,9 +76,15 @@ namespace com.sylavel.DesfireWrapper.Card
         //
         public string ReadData(uint aid)
         {
-            Check(Command(0x5A, new byte[] { (byte)aid, (byte)(aid >> 8), (byte)(aid >> 16) }, out _));
+            Check(Command(0x5A, Aid(aid), out _));
             Check(Command(0xBD, new byte[] { FileNo, 0, 0, 0, 0, 0, 0 }, out byte[] data));
             return Encoding.UTF8.GetString(data);
+        }
+
+        // The AID's 3 bytes, least significant first
+        private static byte[] Aid(uint aid)
+        {
+            return new byte[] { (byte)aid, (byte)(aid >> 8), (byte)(aid >> 16) };
         }
 
         private static void Check(byte status)
