@@ -52,43 +52,46 @@ namespace com.sylavel.DesfireWrapper
 
             Card.CardReader.Poll();
 
-            while ((obj = ReadChromeApp()) != null)
+            // Chrome's messages are read on a thread of their own, so that the constructor returns and the form runs
+            new Thread(() =>
             {
-
-                try
+                while ((obj = ReadChromeApp()) != null)
                 {
-                   
-                    System.DateTime barcurrentTime = System.DateTime.Now;
-                    double result = barcurrentTime.Subtract(currentTime).TotalMilliseconds;
 
-                    if (Extensions.Value<string>(obj["command"]) == ("savetocardreader") && result > 500)
+                    try
                     {
-                        if (insertedCard != null)
+                   
+                        System.DateTime barcurrentTime = System.DateTime.Now;
+                        double result = barcurrentTime.Subtract(currentTime).TotalMilliseconds;
+
+                        if (Extensions.Value<string>(obj["command"]) == ("savetocardreader") && result > 500)
+                        {
+                            if (insertedCard != null)
+                            {
+                                var value = Extensions.Value<string>(obj["cid"]);
+                                Card.Card.CardForm = this;
+                                WriteChromeApp("cardreaderresponse", insertedCard.SelectApplication((System.Convert.ToUInt32("343434")), System.Text.Encoding.UTF8.GetBytes(value.ToString())));
+                            }
+                            else
+                            {
+                                WriteChromeApp("cardreaderresponse", "removed");
+                            }
+                            currentTime = barcurrentTime;
+                        }
+                        else if (insertedCard != null && Extensions.Value<string>(obj["command"]) == ("savetocardreader"))
                         {
                             var value = Extensions.Value<string>(obj["cid"]);
                             Card.Card.CardForm = this;
                             WriteChromeApp("cardreaderresponse", insertedCard.SelectApplication((System.Convert.ToUInt32("343434")), System.Text.Encoding.UTF8.GetBytes(value.ToString())));
                         }
-                        else
+                        else if (Extensions.Value<string>(obj["command"]) == ("savetocardreader"))
                         {
                             WriteChromeApp("cardreaderresponse", "removed");
                         }
-                        currentTime = barcurrentTime;
                     }
-
-                    if (insertedCard != null)
-                    {
-                        var value = Extensions.Value<string>(obj["cid"]);
-                        Card.Card.CardForm = this;
-                        WriteChromeApp("cardreaderresponse", insertedCard.SelectApplication((System.Convert.ToUInt32("343434")), System.Text.Encoding.UTF8.GetBytes(value.ToString())));
-                    }
-                    else
-                    {
-                        WriteChromeApp("cardreaderresponse", "removed");
-                    }
+                    catch (System.Exception e) { WriteChromeApp("cardreaderresponse", "error: " + e.Message); }
                 }
-                catch { throw; }
-            }
+            }) { IsBackground = true }.Start();
         }
 
         private void OnApplicationExit(object sender, EventArgs e)
@@ -152,8 +155,9 @@ namespace com.sylavel.DesfireWrapper
                     }                 
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                OnError(ex);
             }
             
 
@@ -189,7 +193,7 @@ namespace com.sylavel.DesfireWrapper
 
                 var token = (JToken)insertedCard.ReadData((System.Convert.ToUInt32("343434")));
                 string json = token.ToString(Formatting.None);
-                string json4 = json.Substring(1, (json.IndexOf("u")-2));
+                string json4 = data.Split('\0')[0];
 
                 string encryptedString = Convert.ToBase64String(Aes_Encrypt(json4));
 
@@ -198,15 +202,16 @@ namespace com.sylavel.DesfireWrapper
                 CardInserted = true;
                 WriteChromeApp("cardinserted", encryptedString);
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                OnError(ex);
             }
         }
 
         public string Aes_Decrypt(byte[] cipherTextCombined)
         {
 
-            string key = "AES_KEY_16_BYTES";
+            string key = System.Configuration.ConfigurationManager.AppSettings["AesKey"];
 
             byte[] ourKey = Encoding.Default.GetBytes(key);
 
@@ -305,16 +310,12 @@ namespace com.sylavel.DesfireWrapper
             
             int length = BitConverter.ToInt32(bytes, 0);
             // Get text input
-            char[] buffer = new char[length];
-            using (StreamReader reader = new StreamReader(input))
+            byte[] buffer = new byte[length];
+            for (int read = 0, count; read < length && (count = input.Read(buffer, read, length - read)) > 0; read += count)
             {
-                while (reader.Peek() >= 0)
-                {
-                    reader.Read(buffer, 0, buffer.Length);
-                }
             }
 
-            var output = JsonConvert.DeserializeObject<JObject>(new string(buffer));
+            var output = JsonConvert.DeserializeObject<JObject>(Encoding.UTF8.GetString(buffer));
 
             return output;
         }
@@ -322,7 +323,7 @@ namespace com.sylavel.DesfireWrapper
         public byte[] Aes_Encrypt(string plainText)
         {
 
-            string key = "AES_KEY_16_BYTES";
+            string key = System.Configuration.ConfigurationManager.AppSettings["AesKey"];
 
             byte[] ourKey = Encoding.Default.GetBytes(key);         
             byte[] ourIV = new byte[16];

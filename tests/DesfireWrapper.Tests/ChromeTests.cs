@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Runtime.Serialization;
 using com.sylavel.DesfireWrapper.Card;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace com.sylavel.DesfireWrapper.Tests
@@ -11,19 +12,26 @@ namespace com.sylavel.DesfireWrapper.Tests
         [Fact]
         public void SavedNumberComesBackEncryptedWhenTheCardIsPutBack()
         {
+            const string number = "10020030040050060070080090010020"; // fills the card's file
+
             using (var chrome = new Chrome())
             {
+                Assert.True(Chrome.WindowShown("Desfire Card Test"), "no form while Chrome is connected");
                 Assert.Equal("removed", chrome.Save("100200"));
 
                 using (var card = new VirtualCard())
                 {
                     Assert.Equal("success", chrome.SaveToCard("100200"));
+                    chrome.Send(Chrome.SaveCommand("300400"), Chrome.SaveCommand(number));
+                    Assert.Equal("success", chrome.Next("cardreaderresponse"));
+                    Assert.Equal("success", chrome.Next("cardreaderresponse"));
+                    chrome.Send(new JObject { ["command"] = "status", ["cid"] = "999" });
 
                     card.TakeOutOrPutBack();
                     card.TakeOutOrPutBack();
                     string value = chrome.Next("cardinserted");
                     var form = (TestDesfireWrapper)FormatterServices.GetUninitializedObject(typeof(TestDesfireWrapper));
-                    Assert.Equal("100200", form.Aes_Decrypt(Convert.FromBase64String(value)));
+                    Assert.Equal(number, form.Aes_Decrypt(Convert.FromBase64String(value)));
 
                     card.TakeOutOrPutBack();
                     Assert.Equal("removed", chrome.Next("cardinserted"));
@@ -32,12 +40,14 @@ namespace com.sylavel.DesfireWrapper.Tests
         }
 
         [Fact]
-        public void NumberLongerThanTheFileIsAnsweredWithTheCardsError()
+        public void SaveThatFailsIsAnsweredWithTheError()
         {
             using (var chrome = new Chrome())
             using (new VirtualCard())
             {
                 Assert.Equal("error: card status 91 BE", chrome.SaveToCard(new string('7', 40)));
+                chrome.Send(new JObject { ["command"] = "savetocardreader" });
+                Assert.StartsWith("error: ", chrome.Next("cardreaderresponse"));
                 Assert.Equal("success", chrome.Save("300400"));
             }
         }

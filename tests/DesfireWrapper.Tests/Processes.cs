@@ -53,17 +53,46 @@ namespace com.sylavel.DesfireWrapper.Tests
             }) { IsBackground = true }.Start();
         }
 
-        // One savetocardreader and its first answer; the program may answer twice, so a second is let go
+        // Writes the messages to the program's stdin at once, in one write
+        public void Send(params JObject[] commands)
+        {
+            byte[] bytes = commands.SelectMany(command =>
+            {
+                byte[] json = Encoding.UTF8.GetBytes(command.ToString(Formatting.None));
+                return BitConverter.GetBytes(json.Length).Concat(json);
+            }).ToArray();
+            Stream input = program.StandardInput.BaseStream;
+            input.Write(bytes, 0, bytes.Length);
+            input.Flush();
+        }
+
+        public static JObject SaveCommand(string cid)
+        {
+            return new JObject { ["command"] = "savetocardreader", ["cid"] = cid };
+        }
+
+        // One savetocardreader and its answer, which must be the only one
         public string Save(string cid)
         {
-            byte[] json = Encoding.UTF8.GetBytes(new JObject { ["command"] = "savetocardreader", ["cid"] = cid }.ToString(Formatting.None));
-            Stream input = program.StandardInput.BaseStream;
-            input.Write(BitConverter.GetBytes(json.Length).Concat(json).ToArray(), 0, json.Length + 4);
-            input.Flush();
+            Send(SaveCommand(cid));
             string answer = Next("cardreaderresponse");
             Thread.Sleep(1000);
+            Assert.DoesNotContain(messages, message => (string)message["method"] == "cardreaderresponse");
             while (messages.TryTake(out _)) { }
             return answer;
+        }
+
+        // Whether X has the program's window, looked for with xdotool
+        public static bool WindowShown(string title)
+        {
+            for (int tries = 0; tries < 20; tries++, Thread.Sleep(1000))
+            {
+                var search = Process.Start(new ProcessStartInfo("xdotool", "search --name \"" + title + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+                search.WaitForExit();
+                if (search.ExitCode == 0)
+                    return true;
+            }
+            return false;
         }
 
         // Saves once the program has seen the card come
