@@ -28,7 +28,7 @@ namespace com.sylavel.DesfireWrapper
             {
                 if (clsProcess.Id != current.Id)
                 {
-                    if (clsProcess.ProcessName == ("cardreader"))
+                    if (clsProcess.ProcessName == "cardreader")
                     {
                         clsProcess.Kill();
                     }
@@ -64,13 +64,13 @@ namespace com.sylavel.DesfireWrapper
                         System.DateTime barcurrentTime = System.DateTime.Now;
                         double result = barcurrentTime.Subtract(currentTime).TotalMilliseconds;
 
-                        if (Extensions.Value<string>(obj["command"]) == ("savetocardreader") && result > 500)
+                        if (obj["command"].Value<string>() == "savetocardreader" && result > 500)
                         {
                             if (insertedCard != null)
                             {
-                                var value = Extensions.Value<string>(obj["cid"]);
+                                var value = obj["cid"].Value<string>();
                                 Card.Card.CardForm = this;
-                                WriteChromeApp("cardreaderresponse", insertedCard.SelectApplication((System.Convert.ToUInt32("343434")), System.Text.Encoding.UTF8.GetBytes(value.ToString())));
+                                WriteChromeApp("cardreaderresponse", insertedCard.SelectApplication(System.Convert.ToUInt32("343434"), System.Text.Encoding.UTF8.GetBytes(value)));
                             }
                             else
                             {
@@ -78,13 +78,13 @@ namespace com.sylavel.DesfireWrapper
                             }
                             currentTime = barcurrentTime;
                         }
-                        else if (insertedCard != null && Extensions.Value<string>(obj["command"]) == ("savetocardreader"))
+                        else if (insertedCard != null && obj["command"].Value<string>() == "savetocardreader")
                         {
-                            var value = Extensions.Value<string>(obj["cid"]);
+                            var value = obj["cid"].Value<string>();
                             Card.Card.CardForm = this;
-                            WriteChromeApp("cardreaderresponse", insertedCard.SelectApplication((System.Convert.ToUInt32("343434")), System.Text.Encoding.UTF8.GetBytes(value.ToString())));
+                            WriteChromeApp("cardreaderresponse", insertedCard.SelectApplication(System.Convert.ToUInt32("343434"), System.Text.Encoding.UTF8.GetBytes(value)));
                         }
-                        else if (Extensions.Value<string>(obj["command"]) == ("savetocardreader"))
+                        else if (obj["command"].Value<string>() == "savetocardreader")
                         {
                             WriteChromeApp("cardreaderresponse", "removed");
                         }
@@ -176,7 +176,7 @@ namespace com.sylavel.DesfireWrapper
                 return;
 
             byte[] cardValue = System.Text.Encoding.UTF8.GetBytes(textBox1.Text);
-            insertedCard.SelectApplication((System.Convert.ToUInt32("343434")), cardValue);
+            insertedCard.SelectApplication(System.Convert.ToUInt32("343434"), cardValue);
 
         }
 
@@ -186,12 +186,12 @@ namespace com.sylavel.DesfireWrapper
             {
                 Card.Card.CardForm = this;
 
-                string data = insertedCard.ReadData((System.Convert.ToUInt32("343434")));
+                string data = insertedCard.ReadData(System.Convert.ToUInt32("343434"));
 
                 richTextBox1.Text = data;
                 byte[] value = System.Text.Encoding.UTF8.GetBytes(richTextBox1.Text);
 
-                var token = (JToken)insertedCard.ReadData((System.Convert.ToUInt32("343434")));
+                var token = (JToken)insertedCard.ReadData(System.Convert.ToUInt32("343434"));
                 string json = token.ToString(Formatting.None);
                 string json4 = data.Split('\0')[0];
 
