@@ -20,7 +20,7 @@ namespace com.sylavel.DesfireWrapper
 
         public TestDesfireWrapper()
         {
-            System.DateTime currentTime = System.DateTime.Now;
+            System.DateTime lastSaveTime = System.DateTime.Now;
             Process current = Process.GetCurrentProcess();
             JObject obj;
 
@@ -61,10 +61,10 @@ namespace com.sylavel.DesfireWrapper
                     try
                     {
                    
-                        System.DateTime barcurrentTime = System.DateTime.Now;
-                        double result = barcurrentTime.Subtract(currentTime).TotalMilliseconds;
+                        System.DateTime messageTime = System.DateTime.Now;
+                        double sinceLastSave = messageTime.Subtract(lastSaveTime).TotalMilliseconds;
 
-                        if (obj["command"].Value<string>() == "savetocardreader" && result > 500)
+                        if (obj["command"].Value<string>() == "savetocardreader" && sinceLastSave > 500)
                         {
                             if (insertedCard != null)
                             {
@@ -76,7 +76,7 @@ namespace com.sylavel.DesfireWrapper
                             {
                                 WriteChromeApp("cardreaderresponse", "removed");
                             }
-                            currentTime = barcurrentTime;
+                            lastSaveTime = messageTime;
                         }
                         else if (insertedCard != null && obj["command"].Value<string>() == "savetocardreader")
                         {
@@ -213,33 +213,33 @@ namespace com.sylavel.DesfireWrapper
 
             string key = System.Configuration.ConfigurationManager.AppSettings["AesKey"];
 
-            byte[] ourKey = Encoding.Default.GetBytes(key);
+            byte[] keyBytes = Encoding.Default.GetBytes(key);
 
          
-            string ourRegs = null;
+            string plainText = null;
 
             using (Aes encAlg = Aes.Create())
             {
 
-                encAlg.Key = ourKey;
+                encAlg.Key = keyBytes;
 
                 // Create byte arrays
-                byte[] ourIV = new byte[encAlg.BlockSize / 8];
-                byte[] ourEncrypted = new byte[cipherTextCombined.Length - ourIV.Length];
+                byte[] iv = new byte[encAlg.BlockSize / 8];
+                byte[] encrypted = new byte[cipherTextCombined.Length - iv.Length];
 
                 // Copy data into byte arrays
-                Array.Copy(cipherTextCombined, ourIV, ourIV.Length);
-                Array.Copy(cipherTextCombined, ourIV.Length, ourEncrypted, 0, ourEncrypted.Length);
+                Array.Copy(cipherTextCombined, iv, iv.Length);
+                Array.Copy(cipherTextCombined, iv.Length, encrypted, 0, encrypted.Length);
 
                 // Set encryptor iv
-                encAlg.IV = ourIV;
+                encAlg.IV = iv;
                 encAlg.Mode = System.Security.Cryptography.CipherMode.CBC;
 
                 // Create decryptor object
                 ICryptoTransform trans = encAlg.CreateDecryptor(encAlg.Key, encAlg.IV);
 
                 // Fill memory for decryption
-                using (MemoryStream memory = new MemoryStream(ourEncrypted))
+                using (MemoryStream memory = new MemoryStream(encrypted))
                 {
 
                     // Read stream
@@ -251,7 +251,7 @@ namespace com.sylavel.DesfireWrapper
                         {
 
                             // Return string
-                            ourRegs = reader.ReadToEnd();
+                            plainText = reader.ReadToEnd();
 
                         }
 
@@ -261,7 +261,7 @@ namespace com.sylavel.DesfireWrapper
 
             }
 
-            return ourRegs;
+            return plainText;
 
         }
 
@@ -325,23 +325,23 @@ namespace com.sylavel.DesfireWrapper
 
             string key = System.Configuration.ConfigurationManager.AppSettings["AesKey"];
 
-            byte[] ourKey = Encoding.Default.GetBytes(key);         
-            byte[] ourIV = new byte[16];
+            byte[] keyBytes = Encoding.Default.GetBytes(key);         
+            byte[] iv = new byte[16];
             using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
             {
-                rng.GetBytes(ourIV);
+                rng.GetBytes(iv);
             }
 
-            byte[] ourEncrypted;
-            byte[] ourRegs;
+            byte[] encrypted;
+            byte[] cipherTextCombined;
 
             // Set encryption type
             using (Aes encAlg = Aes.Create())
             {
 
                 // Set encryptor keys
-                encAlg.Key = ourKey;
-                encAlg.IV = ourIV;
+                encAlg.Key = keyBytes;
+                encAlg.IV = iv;
                  encAlg.Mode = System.Security.Cryptography.CipherMode.CBC;
 
                 // Create encrypt object
@@ -364,7 +364,7 @@ namespace com.sylavel.DesfireWrapper
                         }
 
                         // Encrypt value
-                        ourEncrypted = memory.ToArray();
+                        encrypted = memory.ToArray();
 
                     }
 
@@ -373,10 +373,10 @@ namespace com.sylavel.DesfireWrapper
             }
 
             // Return encryption
-            ourRegs = new byte[ourIV.Length + ourEncrypted.Length];
-            Array.Copy(ourIV, 0, ourRegs, 0, ourIV.Length);
-            Array.Copy(ourEncrypted, 0, ourRegs, ourIV.Length, ourEncrypted.Length);
-           return ourRegs;
+            cipherTextCombined = new byte[iv.Length + encrypted.Length];
+            Array.Copy(iv, 0, cipherTextCombined, 0, iv.Length);
+            Array.Copy(encrypted, 0, cipherTextCombined, iv.Length, encrypted.Length);
+           return cipherTextCombined;
         }
     }
 }
