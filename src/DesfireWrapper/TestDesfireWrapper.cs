@@ -189,13 +189,10 @@ namespace com.sylavel.DesfireWrapper
                 string data = insertedCard.ReadData(System.Convert.ToUInt32("343434"));
 
                 richTextBox1.Text = data;
-                byte[] value = System.Text.Encoding.UTF8.GetBytes(richTextBox1.Text);
 
-                var token = (JToken)insertedCard.ReadData(System.Convert.ToUInt32("343434"));
-                string json = token.ToString(Formatting.None);
-                string json4 = data.Split('\0')[0];
+                string customerNumber = data.Split('\0')[0];
 
-                string encryptedString = Convert.ToBase64String(Aes_Encrypt(json4));
+                string encryptedString = Convert.ToBase64String(Aes_Encrypt(customerNumber));
 
                 System.Threading.Thread.Sleep(1000);
 
@@ -275,11 +272,11 @@ namespace com.sylavel.DesfireWrapper
             richTextBox1.Text += value;
         }
 
-        public void WriteChromeApp(JToken data, JToken value)
+        public void WriteChromeApp(JToken method, JToken value)
         {
             // Create output object
             var JsonOut = new JObject();
-             JsonOut["method"] = data;
+             JsonOut["method"] = method;
            
               // Generate value for out stream
               JsonOut["value"] = value;
