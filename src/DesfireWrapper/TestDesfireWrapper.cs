@@ -22,15 +22,15 @@ namespace com.sylavel.DesfireWrapper
         {
             System.DateTime lastSaveTime = System.DateTime.Now;
             Process current = Process.GetCurrentProcess();
-            JObject obj;
+            JObject message;
 
-            foreach (Process clsProcess in Process.GetProcesses())
+            foreach (Process process in Process.GetProcesses())
             {
-                if (clsProcess.Id != current.Id)
+                if (process.Id != current.Id)
                 {
-                    if (clsProcess.ProcessName == "cardreader")
+                    if (process.ProcessName == "cardreader")
                     {
-                        clsProcess.Kill();
+                        process.Kill();
                     }
                 }
             }
@@ -55,7 +55,7 @@ namespace com.sylavel.DesfireWrapper
             // Chrome's messages are read on a thread of their own, so that the constructor returns and the form runs
             new Thread(() =>
             {
-                while ((obj = ReadChromeApp()) != null)
+                while ((message = ReadChromeApp()) != null)
                 {
 
                     try
@@ -64,11 +64,11 @@ namespace com.sylavel.DesfireWrapper
                         System.DateTime messageTime = System.DateTime.Now;
                         double sinceLastSave = messageTime.Subtract(lastSaveTime).TotalMilliseconds;
 
-                        if (obj["command"].Value<string>() == "savetocardreader" && sinceLastSave > 500)
+                        if (message["command"].Value<string>() == "savetocardreader" && sinceLastSave > 500)
                         {
                             if (insertedCard != null)
                             {
-                                var value = obj["cid"].Value<string>();
+                                var value = message["cid"].Value<string>();
                                 Card.Card.CardForm = this;
                                 WriteChromeApp("cardreaderresponse", insertedCard.SelectApplication(System.Convert.ToUInt32("343434"), System.Text.Encoding.UTF8.GetBytes(value)));
                             }
@@ -78,13 +78,13 @@ namespace com.sylavel.DesfireWrapper
                             }
                             lastSaveTime = messageTime;
                         }
-                        else if (insertedCard != null && obj["command"].Value<string>() == "savetocardreader")
+                        else if (insertedCard != null && message["command"].Value<string>() == "savetocardreader")
                         {
-                            var value = obj["cid"].Value<string>();
+                            var value = message["cid"].Value<string>();
                             Card.Card.CardForm = this;
                             WriteChromeApp("cardreaderresponse", insertedCard.SelectApplication(System.Convert.ToUInt32("343434"), System.Text.Encoding.UTF8.GetBytes(value)));
                         }
-                        else if (obj["command"].Value<string>() == "savetocardreader")
+                        else if (message["command"].Value<string>() == "savetocardreader")
                         {
                             WriteChromeApp("cardreaderresponse", "removed");
                         }
